@@ -1,4 +1,6 @@
+using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -21,6 +23,21 @@ namespace XingDiSCX.Tests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        [Fact]
+        public void WritesTheLineOfPositionThroughTheExpectedPoint()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "[stale");
+
+            string printed = Run(file, "21082000", "36515095.125", "0", "70", "35", "55", "25", "60", "30", "-1389.714", "0", "30", "60");
+
+            Assert.Equal("0 " + Environment.NewLine, printed);
+            List<DtoLinePoint> line = JsonConvert.DeserializeObject<List<DtoLinePoint>>(File.ReadAllText(file));
+            File.Delete(file);
+            Assert.Contains(line, p => Math.Abs(p.Lon - 65) < 0.01 && Math.Abs(p.Lat - 40) < 0.01);
+            Assert.All(line, p => Assert.True(p.Lon >= 30 && p.Lon <= 85 && p.Lat >= 0 && p.Lat <= 60));
         }
 
         [Fact]
