@@ -42,10 +42,20 @@ static double residual(double lon, double lat)
     return dto_path(x) - K;
 }
 
+/* narrows a sign change of the residual in [a, b] at latitude lat to well under 0.001 deg */
+static double root(double a, double b, double fa, double lat)
+{
+    while (b - a > 1e-6) {
+        double m = (a + b) / 2, fm = residual(m, lat);
+        if ((fm < 0) == (fa < 0)) { a = m; fa = fm; } else b = m;
+    }
+    return (a + b) / 2;
+}
+
 void XingDi_SCX(double *main_sat_pos, double *wx_rec_pos, double *cdb_rec_pos, double *ref_pos,
                 double *Zone, double target_dto, double ref_dto, double **LOP_Value, int *LOP_Len)
 {
-    double P[3];
+    double P[3], fa;
     int i, j, n_lat = (int)floor((Zone[3] - Zone[2]) / STEP + 1e-9) + 1, found;
 
     S[0] = main_sat_pos[0]; S[1] = main_sat_pos[1]; S[2] = main_sat_pos[2];
@@ -63,16 +73,12 @@ void XingDi_SCX(double *main_sat_pos, double *wx_rec_pos, double *cdb_rec_pos, d
             continue;
         rec[0] = lat; rec[1] = -1; rec[2] = -1;
         found = 0;
+        fa = residual(Zone[0], lat);
         for (j = 0; found < 2 && Zone[0] + j * STEP < Zone[1]; j++) {
-            double a = Zone[0] + j * STEP, b = fmin(a + STEP, Zone[1]);
-            double fa = residual(a, lat), fb = residual(b, lat);
-            if ((fa < 0) == (fb < 0))
-                continue;
-            while (b - a > 1e-6) {
-                double m = (a + b) / 2, fm = residual(m, lat);
-                if ((fm < 0) == (fa < 0)) { a = m; fa = fm; } else b = m;
-            }
-            rec[1 + found++] = (a + b) / 2;
+            double a = Zone[0] + j * STEP, b = fmin(a + STEP, Zone[1]), fb = residual(b, lat);
+            if ((fa < 0) != (fb < 0))
+                rec[1 + found++] = root(a, b, fa, lat);
+            fa = fb;
         }
         if (found)
             (*LOP_Len)++;
