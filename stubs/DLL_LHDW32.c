@@ -17,10 +17,11 @@ static double *lop;
 /* {longitude deg, latitude deg, height m} to Earth-centred, Earth-fixed metres */
 static void ecef(double lon, double lat, double h, double *p)
 {
-    double n = WGS84_A / sqrt(1 - WGS84_E2 * sin(lat * DEG) * sin(lat * DEG));
-    p[0] = (n + h) * cos(lat * DEG) * cos(lon * DEG);
-    p[1] = (n + h) * cos(lat * DEG) * sin(lon * DEG);
-    p[2] = (n * (1 - WGS84_E2) + h) * sin(lat * DEG);
+    double sin_lat = sin(lat * DEG), cos_lat = cos(lat * DEG);
+    double n = WGS84_A / sqrt(1 - WGS84_E2 * sin_lat * sin_lat);
+    p[0] = (n + h) * cos_lat * cos(lon * DEG);
+    p[1] = (n + h) * cos_lat * sin(lon * DEG);
+    p[2] = (n * (1 - WGS84_E2) + h) * sin_lat;
 }
 
 static double dist(const double *a, const double *b)
