@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 
 namespace XingDiSCX
 {
@@ -109,12 +108,12 @@ namespace XingDiSCX
                         for (int k = 0; k < LOP_Len; k++)
                         {
                             // A longitude of -1 marks a missing branch and is skipped.
-                            if (LOP_double[00 + k * 3 + 1] != -1)
+                            if (LOP_double[k * 3 + 1] != -1)
                             {
                                 dts.Add(new DtoLinePoint()
                                 {
-                                    Lon = LOP_double[00 + k * 3 + 1],
-                                    Lat = LOP_double[00 + k * 3],
+                                    Lon = LOP_double[k * 3 + 1],
+                                    Lat = LOP_double[k * 3],
                                 });
                             }
                         }
@@ -123,12 +122,12 @@ namespace XingDiSCX
                         // interleave.
                         for (int k = 0; k < LOP_Len; k++)
                         {
-                            if (LOP_double[00 + k * 3 + 2] != -1)
+                            if (LOP_double[k * 3 + 2] != -1)
                             {
                                 dts.Add(new DtoLinePoint()
                                 {
-                                    Lon = LOP_double[00 + k * 3 + 2],
-                                    Lat = LOP_double[00 + k * 3],
+                                    Lon = LOP_double[k * 3 + 2],
+                                    Lat = LOP_double[k * 3],
                                 });
                             }
                         }
