@@ -73,12 +73,12 @@ namespace XingDiSCX
                     double mDTO = System.Convert.ToDouble(args[i++]);
                     double rDTO = System.Convert.ToDouble(args[i++]);
                     //生成位置线的区域
-                    double target_dto = System.Convert.ToDouble(args[i++]);
-                    double target_ref = System.Convert.ToDouble(args[i++]);
+                    double zone_lat = System.Convert.ToDouble(args[i++]);
+                    double zone_lon = System.Convert.ToDouble(args[i++]);
                     // Zone spans 30 degrees either side of the centre, clamped to ±85. For
                     // example, centre 70 gives 40 to 85.
-                    double it_Lon_min = target_ref - 30.0;
-                    double it_Lon_max = target_ref + 30.0;
+                    double it_Lon_min = zone_lon - 30.0;
+                    double it_Lon_max = zone_lon + 30.0;
                     if (it_Lon_min < -85)
                     {
                         it_Lon_min = -85;
@@ -93,7 +93,7 @@ namespace XingDiSCX
 
                     IntPtr LOP_Value;
                     int LOP_Len = 0;
-                    double[] Zone = { it_Lon_min, it_Lon_max, target_dto - 30, target_dto + 30 };
+                    double[] Zone = { it_Lon_min, it_Lon_max, zone_lat - 30, zone_lat + 30 };
                     // DTO arguments are scaled by 1e-6 before the call, so 1500 becomes 0.0015.
                     XingDi_SCX(main_sat_pos, wx_rec_pos, cdb_rec_pos, ref_pos, Zone, mDTO * 0.000001, rDTO * 0.000001, out LOP_Value, ref LOP_Len);
                     // Each returned record holds three doubles: a latitude and two candidate
