@@ -51,12 +51,12 @@ namespace XingDiSCX
                     int i = 0;
                     string fileName = args[i++];
                     //主卫星X轴，Y轴，Z
-                    double a = System.Convert.ToDouble(args[i++]);
-                    double b = System.Convert.ToDouble(args[i++]);
-                    double c = System.Convert.ToDouble(args[i++]);
+                    double sat_x = System.Convert.ToDouble(args[i++]);
+                    double sat_y = System.Convert.ToDouble(args[i++]);
+                    double sat_z = System.Convert.ToDouble(args[i++]);
                     // The trailing three slots stay zero; the native call takes a six-element
                     // satellite vector.
-                    double[] main_sat_pos = { a, b, c, 0, 0, 0 };
+                    double[] main_sat_pos = { sat_x, sat_y, sat_z, 0, 0, 0 };
                     //无线电经度，无线电纬度
                     double wxx = System.Convert.ToDouble(args[i++]);
                     double wxy = System.Convert.ToDouble(args[i++]);
